@@ -1,5 +1,4 @@
 using gardenor.lims.booking.EventArgs.Reservation;
-using gardenor.lims.booking.Reservation.Dto;
 using gardenor.lims.booking.ValueObjects;
 using gardenor.lims.filemanagement.Dto;
 using Volo.Abp.Guids;

@@ -11,7 +11,6 @@ using gardenor.lims.booking.EventArgs.Reservation;
 using gardenor.lims.booking.Localization;
 using gardenor.lims.booking.ServiceValueObjects;
 using gardenor.lims.filemanagement.Files;
-using gardenor.lims.shared.Application;
 using Microsoft.Extensions.Localization;
 using Microsoft.Extensions.Logging;
 using Volo.Abp;

@@ -91,10 +91,8 @@ namespace gardenor.lims.booking.InsurancePlan
 
             // Map InsuranceCompanyPlans sort keys to the underlying InsurancePlanEntity paths
             if (sorting.Contains("insuranceCompanyName", StringComparison.OrdinalIgnoreCase))
-                return sorting.Replace("insuranceCompanyName", "InsuranceCompany.Name", StringComparison.OrdinalIgnoreCase);
+                sorting = sorting.Replace("insuranceCompanyName", "InsuranceCompany.Name", StringComparison.OrdinalIgnoreCase);
 
-            // Only one key is rewritten per call: if "insuranceCompanyName" matched above, a
-            // "planName" in the same string is left as it is.
             if (sorting.Contains("planName", StringComparison.OrdinalIgnoreCase))
                 return sorting.Replace("planName", "Name", StringComparison.OrdinalIgnoreCase);
 

@@ -1,0 +1,7 @@
+using Volo.Abp.Modularity;
+
+namespace gardenor.lims.booking;
+
+public class bookingApplicationContractsModule : AbpModule
+{
+}

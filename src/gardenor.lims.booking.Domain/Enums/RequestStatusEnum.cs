@@ -1,0 +1,8 @@
+namespace gardenor.lims.booking.Enums;
+
+public enum RequestStatusEnum
+{
+    Pending,
+    Confirm,
+    Cancel
+}

@@ -1,0 +1,5 @@
+namespace gardenor.lims.booking.Localization;
+
+public class bookingResource
+{
+}
