@@ -4,6 +4,7 @@ using System.Text.Json.Nodes;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Mvc.Testing;
 using Microsoft.AspNetCore.TestHost;
+using Microsoft.Data.Sqlite;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Volo.Abp.EventBus.Distributed;
@@ -16,8 +17,9 @@ public class BookingFactory : WebApplicationFactory<Program>, IDistributedEventB
 {
     public static readonly Guid PatientWithAddress = Guid.NewGuid();
     public static readonly Guid PatientWithoutAddress = Guid.NewGuid();
-    public readonly string DbPath = Path.Combine(Path.GetTempPath(), $"booking-test-{Guid.NewGuid():N}.db");
-    public readonly string UploadFolder = Path.Combine(Path.GetTempPath(), $"booking-test-{Guid.NewGuid():N}");
+    public readonly string Folder = Directory.CreateTempSubdirectory("booking-test-").FullName;
+    public string DbPath => Path.Combine(Folder, "booking.db");
+    public string UploadFolder => Path.Combine(Folder, "uploads");
     public readonly List<object> Events = new();
 
     protected override void ConfigureWebHost(IWebHostBuilder builder)
@@ -36,6 +38,13 @@ public class BookingFactory : WebApplicationFactory<Program>, IDistributedEventB
             ["AdminPanel:Patients:1:Name"] = "Reza",
         }));
         builder.ConfigureTestServices(services => services.AddSingleton<IDistributedEventBus>(this));
+    }
+
+    public override async ValueTask DisposeAsync()
+    {
+        await base.DisposeAsync();
+        SqliteConnection.ClearAllPools();
+        Directory.Delete(Folder, true);
     }
 
     public Task PublishAsync<TEvent>(TEvent eventData, bool onUnitOfWorkComplete = true, bool useOutbox = true) where TEvent : class
