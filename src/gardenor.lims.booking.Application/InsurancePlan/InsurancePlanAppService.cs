@@ -101,11 +101,11 @@ namespace gardenor.lims.booking.InsurancePlan
 
         public async Task<PagedResultDto<InsuranceCompanyPlansDto>> GetInsuranceCompanyPlansAsync(InsuranceCompanyPlansGetListDto input)
         {
-            var asAbc = ObjectMapper.Map<InsuranceCompanyPlansGetListDto, InsurancePlanGetListDto>(input);
+            var planListInput = ObjectMapper.Map<InsuranceCompanyPlansGetListDto, InsurancePlanGetListDto>(input);
             // The mapper is not relied on for sorting; keys like "planName desc" are rewritten so
             // the base paging can order by the entity's own properties.
-            asAbc.Sorting = NormalizeSorting(input.Sorting);
-            var page = await base.GetListAsync(asAbc).ConfigureAwait(false);
+            planListInput.Sorting = NormalizeSorting(input.Sorting);
+            var page = await base.GetListAsync(planListInput).ConfigureAwait(false);
 
             // Only Id and PlanName are filled; the other fields of InsuranceCompanyPlansDto keep
             // their defaults.

@@ -61,9 +61,9 @@ public class LimsServiceAppService: CrudAppService<
     public async Task<List<SelectTwoDto<Guid>>> GetLimsServiceSelectTwoListAsync()
     {
         // This loads every service without filter or paging, for filling a dropdown.
-        var query = await Repository.GetListAsync().ConfigureAwait(false);
+        var limsServices = await Repository.GetListAsync().ConfigureAwait(false);
 
-        var result = ObjectMapper.Map<List<LimsServiceEntity>, List<SelectTwoDto<Guid>>>(query);
+        var result = ObjectMapper.Map<List<LimsServiceEntity>, List<SelectTwoDto<Guid>>>(limsServices);
 
         return result;
     }

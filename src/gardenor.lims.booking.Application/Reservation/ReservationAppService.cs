@@ -260,13 +260,13 @@ namespace gardenor.lims.booking.Reservation
             var filesDtoList = new List<FilesDto>();
             foreach (var item in streamContentList)
             {
-                var resultInitConverted = await FilesAppService.Upload(item).ConfigureAwait(false);
+                var uploadedFile = await FilesAppService.Upload(item).ConfigureAwait(false);
                 var ret = await FilesAppService.CreateAsync(
                 new CreateUpdateFilesDto()
                 {
-                    FilePath = resultInitConverted.FileName,
-                    OriginalName = resultInitConverted.OriginalName,
-                    ContentType = resultInitConverted.ContentType
+                    FilePath = uploadedFile.FileName,
+                    OriginalName = uploadedFile.OriginalName,
+                    ContentType = uploadedFile.ContentType
                 }).ConfigureAwait(false);
                 filesDtoList.Add(ret);
             }
@@ -296,10 +296,10 @@ namespace gardenor.lims.booking.Reservation
 
         public async Task<ReservationDto> CancelReservationAsync(Guid id, Enums.RequestStatusEnum status)
         {
-            var patientEntityResult = await ReservationManager.GetAsync(id).ConfigureAwait(false);
+            var reservationEntityResult = await ReservationManager.GetAsync(id).ConfigureAwait(false);
             var result = new ReservationDto();
 
-            var ent = ReservationManager.UpdateRequestStatus(patientEntityResult, status);
+            var ent = ReservationManager.UpdateRequestStatus(reservationEntityResult, status);
             return await BookingTypeConverterHelper.ToReservationDto(ent).ConfigureAwait(false);
         }
 

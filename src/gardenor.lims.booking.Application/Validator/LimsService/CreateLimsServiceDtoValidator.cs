@@ -18,12 +18,12 @@ namespace gardenor.lims.booking.Validator.LimsService
             Repository = repository;
             // Failing this rule reports under the field name "Name" with the localized message for
             // key "Booking:412".
-            RuleFor(x => x.Name).Must(NotExistsLimsServiceNameName).WithMessage(localizer["Booking:412"]).WithName("Name");
+            RuleFor(x => x.Name).Must(NotExistsLimsServiceName).WithMessage(localizer["Booking:412"]).WithName("Name");
 
         }
 
 
-        private bool NotExistsLimsServiceNameName(string name)
+        private bool NotExistsLimsServiceName(string name)
         {
             // Both sides are lowercased and trimmed before comparing, so " Hematology " and
             // "hematology" count as the same name. The check passes only when no stored service
