@@ -36,7 +36,7 @@ namespace gardenor.lims.booking.InsurancePlan
                         &&x.InsuranceCompanyId == companyId && companyId != Guid.Empty 
                         && x.Name.ToLower().Trim().Contains(term.ToLower().Trim())))
                         .ConfigureAwait(false);
-            var itemDtos=ObjectMapper.Map<List<InsurancePlanEntity>, List<SelectTwoDto<Guid>>>(@items);
+            var itemDtos=ObjectMapper.Map<List<InsurancePlanEntity>, List<SelectTwoDto<Guid>>>(items);
             // The total is the count of rows actually loaded, because the whole match set is
             // fetched at once.
             return new PagedResultSelectDto<SelectTwoDto<Guid>>(items.Count, itemDtos);
@@ -50,7 +50,7 @@ namespace gardenor.lims.booking.InsurancePlan
             var items = await AsyncExecuter.ToListAsync((await Repository.GetQueryableAsync().ConfigureAwait(false))
                         .WhereIf(!String.IsNullOrWhiteSpace(term),x => x.Name.ToLower().Trim().Contains(term.ToLower().Trim())))
                         .ConfigureAwait(false);
-            var itemDtos = ObjectMapper.Map<List<InsurancePlanEntity>, List<SelectTwoDto<Guid>>>(@items);
+            var itemDtos = ObjectMapper.Map<List<InsurancePlanEntity>, List<SelectTwoDto<Guid>>>(items);
             return new PagedResultSelectDto<SelectTwoDto<Guid>>(items.Count, itemDtos);
         }
 

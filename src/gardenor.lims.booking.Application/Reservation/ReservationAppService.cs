@@ -68,8 +68,6 @@ namespace gardenor.lims.booking.Reservation
             var ret = new ReservationDto();
             try
             {
-                var reservationId = GuidGenerator.Create();
-
                 var entity = BookingTypeConverterHelper.ToReservationEntity(input, ReservationManager, GuidGenerator);
                 entity = await ReservationManager.CreateAsync(entity).ConfigureAwait(false);
                 if (entity.PatientId != Guid.Empty)
@@ -116,11 +114,10 @@ namespace gardenor.lims.booking.Reservation
 
                 var dto = await BookingTypeConverterHelper.ToReservationDto(o, patient).ConfigureAwait(false);
                 entityDtos.Add(dto);
-                patient = null;
 
             }
 
-            return new List<ReservationDto>(entityDtos);
+            return entityDtos;
         }
 
 
@@ -129,7 +126,7 @@ namespace gardenor.lims.booking.Reservation
             var fromDate = string.IsNullOrWhiteSpace(input.Datefrom) ? (DateTime?)null : DateTime.ParseExact(input.Datefrom, "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
             var toDate = string.IsNullOrWhiteSpace(input.Dateto) ? (DateTime?)null : DateTime.ParseExact(input.Dateto, "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
             var query = await ReservationManager.CreatFilteredQueryAsync(fromDate, toDate, input.PatientId).ConfigureAwait(false);
-            query = query.WhereIf(input.BookingStatus.HasValue, c => (int?)c.RequestStatus == (int?)input.BookingStatus);
+            query = query.WhereIf(input.BookingStatus.HasValue, c => c.RequestStatus == input.BookingStatus);
 
             var totalCount = await AsyncExecuter.CountAsync(query).ConfigureAwait(false);
             query = ReservationManager.ApplySorting(query, input.Sorting);
@@ -152,7 +149,6 @@ namespace gardenor.lims.booking.Reservation
 
                 var dto = await BookingTypeConverterHelper.ToReservationDto(o, patient).ConfigureAwait(false);
                 entityDtos.Add(dto);
-                patient = null;
 
             }
             return new PagedResultDto<ReservationDto>(totalCount, entityDtos);
@@ -282,10 +278,9 @@ namespace gardenor.lims.booking.Reservation
         public async Task<ReservationDto> ConfirmReservationWithPatientCode(Guid id, Enums.RequestStatusEnum status)
         {
             var reservationEntityResult = await ReservationManager.GetAsync(id).ConfigureAwait(false);
-            var result = new ReservationDto();
             var reservationEntity = ReservationManager.UpdateRequestStatus(reservationEntityResult, status);
 
-            result = await BookingTypeConverterHelper.ToReservationDto(reservationEntity).ConfigureAwait(false);
+            var result = await BookingTypeConverterHelper.ToReservationDto(reservationEntity).ConfigureAwait(false);
 
             var eto = BookingTypeConverterHelper.ToReservationStatusUpdateEto(reservationEntity);
             await DistributedEventBus.PublishAsync(eto, true, true).ConfigureAwait(false);
@@ -297,7 +292,6 @@ namespace gardenor.lims.booking.Reservation
         public async Task<ReservationDto> CancelReservationAsync(Guid id, Enums.RequestStatusEnum status)
         {
             var reservationEntityResult = await ReservationManager.GetAsync(id).ConfigureAwait(false);
-            var result = new ReservationDto();
 
             var ent = ReservationManager.UpdateRequestStatus(reservationEntityResult, status);
             return await BookingTypeConverterHelper.ToReservationDto(ent).ConfigureAwait(false);
